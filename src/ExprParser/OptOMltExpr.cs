@@ -134,19 +134,18 @@ public class OptOMltExpr: OptOExprBase, IOptMltExpr
         var factor=1.0;
         foreach (var item in Positive)
         {
-            var num=item as OptNExprBase;
-            if (num != default(OptNExprBase))
+            var num=item as OptNLiteralExpr;
+            if (num != default(OptNLiteralExpr))
             {
-                // Every numeric factor is folded here, even non-literal ones, since res is read at
-                // optimize time.
+                // Only numeric literals are folded; other factors are known only at run time.
                 factor *= num.res;
             }
 			else folded.Positive.Add(item);
         }
         foreach (var item in Negative)
         {
-            var num=item as OptNExprBase;
-            if (num != default(OptNExprBase))
+            var num=item as OptNLiteralExpr;
+            if (num != default(OptNLiteralExpr))
             {
                 factor /= num.res;
             }

@@ -72,14 +72,15 @@ namespace ExprParser
 				Optimize = this;
 			else if ((Positive[0] as IOptLiteralExpr) != null)
 			{
-				// Here res.res starts at 0 and is never seeded with the base literal, so each
-				// Power call in this branch starts from that initial value.
+				// The base literal is raised to each constant exponent in turn, since
+				// (a^b)^c = a^(b*c).
 				OptNPowExpr res = new OptNPowExpr();
-				res.Positive.Add(Positive[0]);
+				OptNLiteralExpr z = new OptNLiteralExpr(Positive[0].res);
+				res.Positive.Add(z);
 				foreach (var i in System.Linq.Enumerable.Skip<OptNExprBase>(Positive, 1))
 				{
 					if (i is IOptLiteralExpr)
-						res.res = PABCSystem.PABCSystem.Power(res.res, i.res);
+						z.res = PABCSystem.PABCSystem.Power(z.res, i.res);
 					else
 						res.Positive.Add(i);
 				}
@@ -271,9 +272,7 @@ namespace ExprParser
 			if (tmp2 <= tmp1)
 				do
 				{
-					// Casting through OptNExprBase turns a flattened string or object node into
-					// null.
-					Positive[tmp2] = (Positive[tmp2].Openup() as OptNExprBase) as OptExprBase;
+					Positive[tmp2] = Positive[tmp2].Openup() as OptExprBase;
 					tmp2 += 1;
 				} while (!(tmp2 > tmp1));
 			IOptPowExpr z1 = default(IOptPowExpr), y = default(IOptPowExpr);

@@ -217,8 +217,8 @@ namespace LibraryBrowser
         }
 
         /// <summary>
-        /// A folder holding Main.sac counts as a script, and any other folder as a sub-library,
-        /// read recursively. The check is for "Main.sac", but Start opens "main.sac".
+        /// A folder holding main.sac counts as a script, and any other folder as a sub-library,
+        /// read recursively. The name is lowercase, as Start opens it.
         /// </summary>
         internal Lib(string dir = "lib", Lib root = null)
         {
@@ -230,7 +230,7 @@ namespace LibraryBrowser
             foreach (var st in Directory.EnumerateDirectories(dir))
             {
                 str = st;
-                if (File.Exists(str + @"\Main.sac"))
+                if (File.Exists(str + @"\main.sac"))
                     Scripts.Add(new ScriptFile(str));
                 else
                     SubLibs.Add(new Lib(str, this));

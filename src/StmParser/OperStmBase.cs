@@ -148,8 +148,9 @@ namespace StmParser
         }
         
         /// <summary>
-        /// The layout is keyword, two compared operands, then the true target (par[4]) and the
-        /// false target (par[5]). At least 6 parts are required.
+        /// The layout is keyword, the compared operands par[1] and par[3] with the sign par[2]
+        /// (= &lt; &gt; &lt;= &gt;=), then the true target (par[4]) and the false target (par[5]).
+        /// At least 6 parts are required.
         /// </summary>
         public OperCallIf (StmBlock sb, string[] par)
         {
@@ -159,6 +160,10 @@ namespace StmParser
             
             CallingBlock1 = new DynamicStmBlockRef { TargetExpr = OptExprWrapper.FromExpr(ExprParser.Expr.FromString(par[4]), sb.nvn, sb.svn) };
             CallingBlock2 = new DynamicStmBlockRef { TargetExpr = OptExprWrapper.FromExpr(ExprParser.Expr.FromString(par[5]), sb.nvn, sb.svn) };
+            LeftExpr = OptExprWrapper.FromExpr(ExprParser.Expr.FromString(par[1]), sb.nvn, sb.svn);
+            RightExpr = OptExprWrapper.FromExpr(ExprParser.Expr.FromString(par[3]), sb.nvn, sb.svn);
+            // The signs stand in ComparisonKind's order; an unknown sign matches no kind.
+            compr = (ComparisonKind)Array.IndexOf(new[] { "=", "<", ">", "<=", ">=" }, par[2]);
 
         }
         

@@ -79,6 +79,10 @@ namespace StmParser_implementation______
                         StmBase myst = StmBase.FromString(sb1, st, StmParser_implementation______.SmartSplit(ss, ' ', -1));
                         
                         sb1.stms.Add(myst);
+                        // Referenced files load now, relative to this file's folder.
+                        if (myst is IFileRefStm)
+                            foreach (var r in ((IFileRefStm)myst).GetRefs())
+                                LoadFile(sb1, Script.CombinePaths(fi.DirectoryName, StmBase.ObjToStr(r.GetRes())));
                         if (myst is ICallOper)
                         {
                             ScriptRef.sbs.Add(c_label, sb1);

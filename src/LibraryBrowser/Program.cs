@@ -1,0 +1,31 @@
+using System;
+
+namespace LibraryBrowser
+{
+    public static class Program
+    {
+        /// <summary>
+        /// The console window's height and width.
+        /// </summary>
+        public static int WH = Console.WindowHeight;
+        public static int WW = Console.WindowWidth;
+
+        /// <summary>
+        /// Browses lib/ in the working folder: a chosen Lib is entered, a chosen ScriptFile is
+        /// started, and null (-1 on the top library) keeps the current one.
+        /// </summary>
+        [STAThread]
+        public static void Main()
+        {
+            var lib = new Lib();
+            while (true)
+            {
+                object res = lib.AskUser();
+                if (res is Lib sub)
+                    lib = sub;
+                else if (res is ScriptFile script)
+                    script.Start();
+            }
+        }
+    }
+}
