@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace LibraryBrowser
 {
@@ -17,7 +18,8 @@ namespace LibraryBrowser
         [STAThread]
         public static void Main()
         {
-            var lib = new Lib();
+            // A full path, since Mono's MONO_IOMAP maps the scan's backslashes only in full paths.
+            var lib = new Lib(Path.GetFullPath("lib"));
             while (true)
             {
                 object res = lib.AskUser();
