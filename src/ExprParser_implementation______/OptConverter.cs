@@ -20,7 +20,7 @@ namespace ExprParser_implementation______
 
         static OptExprBase Convert(Expr e, List<string> nn, List<string> ns, List<string> no)
         {
-            Func<Expr, OptExprBase> conv = a => Convert(a, nn, ns, no);
+            OptExprBase conv(Expr a) => Convert(a, nn, ns, no);
             switch (e)
             {
                 case NLiteralExpr n:
@@ -38,11 +38,11 @@ namespace ExprParser_implementation______
                         no.Add(v.name);
                     return new UnOptOVarExpr(v.name);
                 case PlusExpr p:
-                    return new OptOPlusExpr { Positive = p.Positive.ConvertAll(a => conv(a)), Negative = p.Negative.ConvertAll(a => conv(a)) };
+                    return new OptOPlusExpr { Positive = p.Positive.ConvertAll(conv), Negative = p.Negative.ConvertAll(conv) };
                 case MltExpr m:
-                    return new OptOMltExpr { Positive = m.Positive.ConvertAll(a => conv(a)), Negative = m.Negative.ConvertAll(a => conv(a)) };
+                    return new OptOMltExpr { Positive = m.Positive.ConvertAll(conv), Negative = m.Negative.ConvertAll(conv) };
                 case PowExpr w:
-                    return new OptOPowExpr { Positive = w.Positive.ConvertAll(a => conv(a)) };
+                    return new OptOPowExpr { Positive = w.Positive.ConvertAll(conv) };
                 default:
                     var f = (FuncExpr)e;
                     Func<OptExprBase[], OptExprBase> make;
