@@ -61,7 +61,7 @@ namespace ExprParser
             {
                 #region 2. Все подвыражения - терминалы, выполняем операцию конкатенации и возвращаем один терминал-OptSLiteralExpr
                 var sb = new StringBuilder();
-                foreach (var e in Positive) sb.AppendCustomized(e.GetRes().ToString());
+                foreach (var e in Positive) sb.AppendCustomized(ToStringExpr(e).res);
                 res = new OptSLiteralExpr(sb.ToString());
                 #endregion
             }
@@ -86,7 +86,7 @@ namespace ExprParser
                     if (e is IOptLiteralExpr)
                     {
                         flag = true;
-                        sb.AppendCustomized(e.GetRes().ToString());
+                        sb.AppendCustomized(ToStringExpr(e).res);
                     }
                     else if (flag)
                     {
@@ -136,13 +136,14 @@ namespace ExprParser
             #endregion
             IOptExpr res;
             // Only one level is spliced in; children were flattened first, so their own lists are
-            // already flat.
-            if (Positive.Any(a => a is IOptPlusExpr))
+            // already flat. Only text sums are spliced: a numeric sum such as (1-y) is computed
+            // first and then joined.
+            if (Positive.Any(a => a is OptSExprBase and IOptPlusExpr))
             {
                 #region 2. Детей, которые сами все плюсики раскрыв в список,  добавляем в этот список
                 var t = new OptSOPlusExpr();
                 foreach (var e in Positive)
-                    if (e is IOptPlusExpr pe)
+                    if (e is OptSExprBase and IOptPlusExpr pe)
                         t.Positive.AddRange(pe.GetPositive());
                     else
                         t.Positive.Add(e);

@@ -358,10 +358,9 @@ namespace ExprParser
 		{
 			// The lookup uses the list no, and its index selects the slot in so.
 			int id = no.IndexOf(name);
-            // An unknown object variable becomes the numeric constant 0 and not a null object, so
-            // its result type changes to numeric.
+            // An unknown object variable becomes the null object, as a name given no value does.
             if (id == -1)
-                return new OptNLiteralExpr(0);
+                return new OptNullLiteralExpr();
 			OptOVarExpr res = new OptOVarExpr();
 			res.souce = so;
 			res.id = id;

@@ -36,6 +36,8 @@ namespace LibraryBrowser.Tests
             Assert.Equal(9.0, Calc("x*2+1", nvs, svs));
             Assert.Equal("ab!", Calc("s+\"!\"", nvs, svs));
             Assert.Equal("ab4", Calc("\"ab\"+x", nvs, svs));
+            // A numeric group is computed before it is joined.
+            Assert.Equal("ab3", Calc("\"ab\"+(x-1)", nvs, svs));
             Assert.Equal("ababab", Calc("\"ab\"*3"));
             Assert.Equal("abab", Calc("s*(x-2)", nvs, svs));
         }
