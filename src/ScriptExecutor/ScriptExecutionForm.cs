@@ -24,8 +24,12 @@ namespace ScriptExecutor
         protected internal Thread PauseThread { get => pause_thr; set => pause_thr = value; }
         protected internal byte PauseKey { get => pause_btm; set => pause_btm = value; }
         
+        /// <summary>
+        /// The key's state as the keyboard has it now, for any thread; bit 0x8000 is the key-down
+        /// flag.
+        /// </summary>
         [DllImport ("User32.dll", CharSet =CharSet.Ansi)]
-        public static extern byte GetKeyState (byte nVirtKey);
+        public static extern short GetAsyncKeyState (int vKey);
 
         public void InitializeForm() => pause_btm = (byte)0xC0;
 
@@ -53,7 +57,9 @@ namespace ScriptExecutor
                 Controls.Add(runner.OutputBox);
                 runner.OutputBox.Text = "Susp";
                 RunningScript.susp_called += new SuspendCallback(runner.ShowSuspended);
-                runner.NGetKeyState = new KeyStateQuery(GetKeyState);
+                // The monitor thread has no message loop, so it asks for the keyboard's own state;
+                // the high byte carries the key-down flag 0x80.
+                runner.NGetKeyState = k => (byte)(GetAsyncKeyState(k) >> 8);
 
                 pause_thr = new Thread(new ThreadStart(runner.MonitorPause));
                 pause_thr.Start();

@@ -45,13 +45,13 @@ namespace ScriptExecutor
 
         public void ShowSuspended()
         {
-            OutputBox.Text = "Susp";
+            OutputBox.Invoke(new Action(() => OutputBox.Text = "Susp"));
         }
 
         /// <summary>
         /// A toggle loop. It waits for a press-and-release of the pause key while the script is
         /// suspended, then resumes it. It then waits for another press-and-release while the script
-        /// runs, then suspends it. Bit 0x80 of GetKeyState is the key-down flag. A state change by
+        /// runs, then suspends it. Bit 0x80 of NGetKeyState is the key-down flag. A state change by
         /// the script itself, such as susp, also ends a wait.
         /// </summary>
         public void MonitorPause()
@@ -68,8 +68,8 @@ namespace ScriptExecutor
 
                     if ((form.ScriptThread.ThreadState & ThreadState.Suspended) == ThreadState.Suspended)
                         form.ScriptThread.Resume();
-                    // OutputBox is set from this thread instead of the form's UI thread.
-                    OutputBox.Text = "Resm";
+                    // OutputBox belongs to the form's UI thread, so the text is set there.
+                    OutputBox.Invoke(new Action(() => OutputBox.Text = "Resm"));
 
                     while ((NGetKeyState(form.PauseKey) & 0x80) == 0 && !((form.ScriptThread.ThreadState & ThreadState.Suspended) == ThreadState.Suspended))
                         PABCSystem.PABCSystem.Sleep(1);
@@ -80,7 +80,7 @@ namespace ScriptExecutor
 
                     if (!((form.ScriptThread.ThreadState & ThreadState.Suspended) == ThreadState.Suspended))
                         form.ScriptThread.Suspend();
-                    OutputBox.Text = "Susp";
+                    OutputBox.Invoke(new Action(() => OutputBox.Text = "Susp"));
                 }
                 catch (Exception ex)
                 {
