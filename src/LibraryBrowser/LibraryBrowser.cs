@@ -155,7 +155,7 @@ namespace LibraryBrowser
                     PABCSystem.PABCSystem.Write(new string('-', Program.WW));
                 }
                 PABCSystem.PABCSystem.Writeln("-1/back : Go to root");
-                wnew.CursorRow += (!need_line ? 3 : 2);
+                wnew.CursorRow += (!need_line ? 2 : 1);
                 need_line = false;
             }
             if (!need_line)
