@@ -80,7 +80,7 @@ namespace ScriptExecutor
 
                     if (!((form.ScriptThread.ThreadState & ThreadState.Suspended) == ThreadState.Suspended))
                         form.ScriptThread.Suspend();
-                    OutputBox.Invoke(new Action(() => OutputBox.Text = "Susp"));
+                    ShowSuspended();
                 }
                 catch (Exception ex)
                 {
