@@ -149,9 +149,7 @@ namespace ExprParser
 		}
 		public override string ToString()
 		{
-			var result= "";
-			result= string.Format("{0}", val);
-			return result;
+			return string.Format("{0}", val);
 		}
 	}
 	public class SLiteralExpr: Expr
@@ -169,9 +167,7 @@ namespace ExprParser
 		}
 		public override string ToString()
 		{
-			var result= "";
-			result= string.Format("\"{0}\"", val);
-			return result;
+			return string.Format("\"{0}\"", val);
 		}
 	}
 	public abstract class ComplexExpr: Expr
@@ -191,9 +187,7 @@ namespace ExprParser
 		public PlusExpr() {InitTerms();}
 		public override string ToString()
 		{
-			var result= "";
-			result= string.Format("(+[{0}]-[{1}])", PABCImpl.JoinIntoString(Positive, "+"), PABCImpl.JoinIntoString(Negative, "+"));
-			return result;
+			return string.Format("(+[{0}]-[{1}])", PABCImpl.JoinIntoString(Positive, "+"), PABCImpl.JoinIntoString(Negative, "+"));
 		}
 	}
 	public class MltExpr: ComplexExpr
@@ -202,9 +196,7 @@ namespace ExprParser
 		public MltExpr() {InitFactors();}
 		public override string ToString()
 		{
-			var result= "";
-			result= string.Format("(*[{0}]/[{1}])", PABCImpl.JoinIntoString(Positive, "*"), PABCImpl.JoinIntoString(Negative, "*"));
-			return result;
+			return string.Format("(*[{0}]/[{1}])", PABCImpl.JoinIntoString(Positive, "*"), PABCImpl.JoinIntoString(Negative, "*"));
 		}
 	}
 	public class PowExpr: ComplexExpr
@@ -213,9 +205,7 @@ namespace ExprParser
 		public PowExpr() {InitPowers();}
 		public override string ToString()
 		{
-			var result= "";
-			result= string.Format("PowExpr({0}^[{1}])", Positive.First(), PABCImpl.JoinIntoString(Positive.Skip(1), ","));
-			return result;
+			return string.Format("PowExpr({0}^[{1}])", Positive.First(), PABCImpl.JoinIntoString(Positive.Skip(1), ","));
 		}
 	}
 	public class FuncExpr: Expr
@@ -232,18 +222,12 @@ namespace ExprParser
 			InitFunc();
 			this.name= name;
 			this.Arguments= PABCImpl.ConvertAll<string, Expr>(par, 
-				a => 
-				{
-					var _ = a;
-					return Expr.FromString(_);
-				}
+				a => Expr.FromString(a)
 			);
 		}
 		public override string ToString()
 		{
-			var result= "";
-			result= string.Format("{0}({1})", name, PABCImpl.JoinIntoString(Arguments, ","));
-			return result;
+			return string.Format("{0}({1})", name, PABCImpl.JoinIntoString(Arguments, ","));
 		}
 	}
 	public class VarExpr: Expr
@@ -261,9 +245,7 @@ namespace ExprParser
 		}
 		public override string ToString()
 		{
-			var result= "";
-			result= string.Format("{0}", name);
-			return result;
+			return string.Format("{0}", name);
 		}
 	}
 	public abstract class OptExprBase: IOptExpr
@@ -285,8 +267,7 @@ namespace ExprParser
 		{
 			get
 			{
-				var _ = this;
-				return _.GetRuntimeType();
+				return GetRuntimeType();
 			}
 		}
 		public virtual IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, List<string> nn, List<string> ns, List<string> no)
@@ -358,9 +339,7 @@ namespace ExprParser
 		}
 		public override string ToString()
 		{
-			var result= "";
-			result= res.ToString(NumFormat);
-			return result;
+			return res.ToString(NumFormat);
 		}
 	}
 	public class OptSLiteralExpr: OptSExprBase, IOptLiteralExpr
@@ -373,11 +352,9 @@ namespace ExprParser
 		}
 		public override string ToString()
 		{
-			var result= "";
 			// Strings of 100 characters or more print only their first 100 characters, followed by
 			// the full length in brackets.
-			result= res.Length >= 100 ? string.Format("\"{0}...\"[{1}]", res.Substring(0, 100), res.Length) : string.Format("\"{0}\"", res);
-			return result;
+			return res.Length >= 100 ? string.Format("\"{0}...\"[{1}]", res.Substring(0, 100), res.Length) : string.Format("\"{0}\"", res);
 		}
 	}
 	public class OptNullLiteralExpr: OptOExprBase, IOptLiteralExpr
@@ -389,9 +366,7 @@ namespace ExprParser
 		}
 		public override string ToString()
 		{
-			var result= "";
-			result= "null";
-			return result;
+			return "null";
 		}
 	}
 	public class OptNNPlusExpr: OptNExprBase, IOptPlusExpr
@@ -567,9 +542,7 @@ namespace ExprParser
 		}
 		public override string ToString()
 		{
-			var result= "";
-			result= string.Format("( [{0}]-[{1}] )", PABCImpl.JoinIntoString(Positive, "+"), PABCImpl.JoinIntoString(Negative, "+"));
-			return result;
+			return string.Format("( [{0}]-[{1}] )", PABCImpl.JoinIntoString(Positive, "+"), PABCImpl.JoinIntoString(Negative, "+"));
 		}
 	}
 	public class OptSSPlusExpr: OptSExprBase, IOptPlusExpr
@@ -714,9 +687,7 @@ namespace ExprParser
 		}
 		public override string ToString()
 		{
-			var result= "";
-			result= string.Format("( [{0}]] )", PABCImpl.JoinIntoString(Positive, "+"));
-			return result;
+			return string.Format("( [{0}]] )", PABCImpl.JoinIntoString(Positive, "+"));
 		}
 	}
 }

@@ -183,9 +183,7 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-            string result = "";
-            result = Main.ToString();
-            return result;
+            return Main.ToString();
         }
     }
 
@@ -209,10 +207,8 @@ namespace ExprParser
         /// </summary>
         public string CalcN(System.Collections.Generic.Dictionary<string, double> n_vars, System.Collections.Generic.Dictionary<string, string> s_vars)
         {
-            string result = "";
             StartCalc(n_vars, s_vars);
-            result = Main.res;
-            return result;
+            return Main.res;
         }
 
         /// <summary>
@@ -240,9 +236,7 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-            string result = "";
-            result = Main.ToString();
-            return result;
+            return Main.ToString();
         }
 	}
 
@@ -287,9 +281,7 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-            string result = "";
-            result = Main.ToString();
-            return result;
+            return Main.ToString();
         }
     }
 }

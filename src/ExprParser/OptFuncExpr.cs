@@ -52,7 +52,6 @@ namespace ExprParser
         /// </summary>
         protected internal void CheckParamsBase()
         {
-            bool flg = true;
             System.Type[] ps = GetTps();
             // Checks the count before comparing types, so the loop below never reads past either
             // array.
@@ -64,9 +63,8 @@ namespace ExprParser
                 do
                 {
                     // A parameter whose result type is object passes this check, and its real type
-                    // is only known at run time. Since flg is always true, this is the only
-                    // exemption.
-                    if (par[tmp2].GetResType() != ps[tmp2] && (flg & par[tmp2].GetResType() != typeof(object)))
+                    // is only known at run time.
+                    if (par[tmp2].GetResType() != ps[tmp2] && par[tmp2].GetResType() != typeof(object))
                         throw new InvalidFuncParamTypesException(this, name, tmp2, ps[tmp2], par[tmp2].GetResType());
                     tmp2 += 1;
                 } while (!(tmp2 > tmp1));
@@ -108,7 +106,7 @@ namespace ExprParser
             // res will never be set.
             System.Action result = default(System.Action);
             foreach (var par1 in par)
-                result = (System.Action)System.Delegate.Combine(result, par1.GetCalc());
+                result += par1.GetCalc();
             return result;
         }
 
@@ -151,10 +149,8 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-            string result = "";
-            result = "{n}" + string.Format("{0}({1})", name,
+            return "{n}" + string.Format("{0}({1})", name,
                  PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(par, ","));
-            return result;
         }
     }
 
@@ -237,7 +233,7 @@ namespace ExprParser
         {
             System.Action result = default(System.Action);
             foreach (var par1 in par)
-                result = (System.Action)System.Delegate.Combine(result, par1.GetCalc());
+                result += par1.GetCalc();
             return result;
         }
 
@@ -276,10 +272,8 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-            string result = "";
-            result = "{s}" + string.Format("{0}({1})", name,
+            return "{s}" + string.Format("{0}({1})", name,
                  PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(par, ","));
-            return result;
         }
 	}
 }

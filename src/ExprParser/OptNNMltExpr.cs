@@ -173,9 +173,7 @@ namespace ExprParser
         }
         public override string ToString()
         {
-            string res = "";
-            res = $"( [{Positive.JoinIntoString("*")}]/[{Negative.JoinIntoString("*")}] )";
-            return res;
+            return $"( [{Positive.JoinIntoString("*")}]/[{Negative.JoinIntoString("*")}] )";
         }
     }
 

@@ -224,7 +224,7 @@ public class OptOMltExpr: OptOExprBase, IOptMltExpr
             {
                 object value = Negative[i].GetRes();
                 // A null divisor divides by zero, giving infinity or NaN rather than an exception.
-                if (value == default(object)) product/=(double)0;
+                if (value == default(object)) product/=0;
 				else product/=(double)value;
             }
             this.res = product;
@@ -235,8 +235,8 @@ public class OptOMltExpr: OptOExprBase, IOptMltExpr
         Action calc=null;
         // Every factor is calculated first, in list order, then this node's Calc.
         foreach (var item in Enumerable.Concat<OptExprBase>(Positive, Negative))
-        calc = System.Delegate.Combine(calc, item.GetCalc())  as Action;
-        calc = System.Delegate.Combine(calc, new Action(Calc))  as Action;
+        calc += item.GetCalc();
+        calc += Calc;
         return calc;
     }
     public override String ToString()

@@ -81,7 +81,7 @@ namespace ExprParser
                 var obj = a.GetRes();
                 if (obj is double d) obj = d.ToString(NumFormat);
                 else if (obj is null) obj = "";
-                return new OptSLiteralExpr(obj as string) as OptExprBase;
+                return new OptSLiteralExpr(obj as string);
             }
             return a;
         }
@@ -199,9 +199,7 @@ namespace ExprParser
         }
         public override string ToString()
         {
-            string res = "";
-            res = $"( [{Positive.JoinIntoString("+")}]-[{Negative.JoinIntoString("+")}] )";
-            return res;
+            return $"( [{Positive.JoinIntoString("+")}]-[{Negative.JoinIntoString("+")}] )";
         }
         
     }

@@ -41,9 +41,9 @@ namespace ExprParser
 		{
 			System.Action result = default(System.Action);
 			foreach (var par in Positive)
-				result = (System.Action)System.Delegate.Combine(result, par.GetCalc());
+				result += par.GetCalc();
 			// Calc is combined last, so every operand's res is ready before the power is computed.
-			result = (System.Action)System.Delegate.Combine(result, new System.Action(Calc));
+			result += Calc;
 			return result;
 		}
 
@@ -199,9 +199,7 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-			string result = "";
-			result = string.Format("PowExpr({0}^[{1}])", System.Linq.Enumerable.First<OptNExprBase>(Positive), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(System.Linq.Enumerable.Skip<OptNExprBase>(Positive, 1), ","));
-			return result;
+			return string.Format("PowExpr({0}^[{1}])", System.Linq.Enumerable.First<OptNExprBase>(Positive), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(System.Linq.Enumerable.Skip<OptNExprBase>(Positive, 1), ","));
 		}
 	}
 
@@ -434,8 +432,8 @@ namespace ExprParser
 		{
 			System.Action result = default(System.Action);
 			foreach (var par in Positive)
-				result = (System.Action)System.Delegate.Combine(result, par.GetCalc());
-			result = (System.Action)System.Delegate.Combine(result, new System.Action(Calc));
+				result += par.GetCalc();
+			result += Calc;
 			return result;
 		}
 
@@ -444,9 +442,7 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-			string result = "";
-			result = string.Format("PowExpr({0}^[{1}])", System.Linq.Enumerable.First<OptExprBase>(Positive), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(System.Linq.Enumerable.Skip<OptExprBase>(Positive, 1), ","));
-			return result;
+			return string.Format("PowExpr({0}^[{1}])", System.Linq.Enumerable.First<OptExprBase>(Positive), PABCSystem_implementation______.PABCSystem_implementation______.JoinIntoString(System.Linq.Enumerable.Skip<OptExprBase>(Positive, 1), ","));
 		}
 	}
 }

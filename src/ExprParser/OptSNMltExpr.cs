@@ -23,7 +23,6 @@ public class OptSNMltExpr: OptSExprBase, IOptMltExpr
     public OptNExprBase Positive;
     public override IOptExpr Optimize()
     {
-        var checkNegative = true;
         // Each side is optimized, flattened, then optimized again, so folding can see the
         // flattened shape before the literal check below.
         Base=this.Base.Optimize().Openup().Optimize() as OptSExprBase;
@@ -34,8 +33,7 @@ public class OptSNMltExpr: OptSExprBase, IOptMltExpr
             var mult = Positive as IOptMltExpr;
             if (mult != default(IOptMltExpr))
             {
-                if (checkNegative &&
-                mult.AnyNegative()) throw new CannotDivStringExprException(this, mult.GetPositive().Prepend(Base as OptExprBase), mult.GetNegative());
+                if (mult.AnyNegative()) throw new CannotDivStringExprException(this, mult.GetPositive().Prepend(Base), mult.GetNegative());
             }
         }
         // Non-short-circuit & evaluates both type tests; the result equals && since neither test
@@ -166,9 +164,9 @@ public class OptSNMltExpr: OptSExprBase, IOptMltExpr
     {
         Action calc=null;
         // Combine order sets run order: operands first, then this node's own Calc.
-        calc = System.Delegate.Combine(calc, Base.GetCalc())  as Action;
-        calc = System.Delegate.Combine(calc, Positive.GetCalc())  as Action;
-        calc = System.Delegate.Combine(calc, new Action(Calc))  as Action;
+        calc += Base.GetCalc();
+        calc += Positive.GetCalc();
+        calc += Calc;
         return calc;
     }
     public override String ToString()

@@ -23,7 +23,6 @@ public class OptSOMltExpr: OptSExprBase, IOptMltExpr
     public OptExprBase Positive;
     public override IOptExpr Optimize()
     {
-        var checkNegative = true;
         Base=this.Base.Optimize().Openup().Optimize() as OptSExprBase;
         Positive=(this.Positive.Optimize().Openup().Optimize() as OptExprBase);
         // A second text on the number side can never form a valid product.
@@ -33,8 +32,7 @@ public class OptSOMltExpr: OptSExprBase, IOptMltExpr
             var mult = Positive as IOptMltExpr;
             if (mult != default(IOptMltExpr))
             {
-                if (checkNegative &&
-                mult.AnyNegative()) throw new CannotDivStringExprException(this, mult.GetPositive().Prepend(Base as OptExprBase), mult.GetNegative());
+                if (mult.AnyNegative()) throw new CannotDivStringExprException(this, mult.GetPositive().Prepend(Base), mult.GetNegative());
             }
         }
         // Once the operand is known to be numeric, the node is rebuilt as the text-number form and
@@ -144,9 +142,9 @@ public class OptSOMltExpr: OptSExprBase, IOptMltExpr
     public override Action GetCalc()
     {
         Action calc=null;
-        calc = System.Delegate.Combine(calc, Base.GetCalc())  as Action;
-        calc = System.Delegate.Combine(calc, Positive.GetCalc())  as Action;
-        calc = System.Delegate.Combine(calc, new Action(Calc))  as Action;
+        calc += Base.GetCalc();
+        calc += Positive.GetCalc();
+        calc += Calc;
         return calc;
     }
     public override String ToString()

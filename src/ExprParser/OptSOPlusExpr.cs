@@ -179,9 +179,7 @@ namespace ExprParser
         }
         public override string ToString()
         {
-            string res = "";
-            res = $"[ {Positive.JoinIntoString("+")} ]";
-            return res;
+            return $"[ {Positive.JoinIntoString("+")} ]";
         }
     }
 }

@@ -52,11 +52,9 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-			string result = "";
 			// The text shows the slot index, not the variable name, so num_var[2] means souce[2]
 			// of the numeric array.
-			result = string.Format("num_var[{0}]", id);
-			return result;
+			return string.Format("num_var[{0}]", id);
 		}
 	}
 
@@ -109,10 +107,8 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-			string result = "";
 			// Like the numeric form, this prints the slot index rather than the name.
-			result = string.Format("str_var[{0}]", id);
-			return result;
+			return string.Format("str_var[{0}]", id);
 		}
 	}
 
@@ -165,10 +161,8 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-			string result = "";
 			// Prints the slot index of the object array, for example obj_var[0].
-			result = string.Format("obj_var[{0}]", id);
-			return result;
+			return string.Format("obj_var[{0}]", id);
 		}
 	}
 
@@ -232,10 +226,8 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-			string result = "";
 			// The name is not printed here because the node is not yet bound to a slot.
-			result = string.Format("int_var[?]");
-			return result;
+			return string.Format("int_var[?]");
 		}
 
         /// <summary>
@@ -306,9 +298,7 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-			string result = "";
-			result = string.Format("str_var[?]");
-			return result;
+			return string.Format("str_var[?]");
 		}
 
         /// <summary>
@@ -377,9 +367,7 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-			string result = "";
-			result = string.Format("obj_var[?]");
-			return result;
+			return string.Format("obj_var[?]");
 		}
 
         /// <summary>

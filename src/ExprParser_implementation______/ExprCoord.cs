@@ -55,12 +55,7 @@ namespace ExprParser_implementation______
 
         public Tuple<ArithOp, ExprParser.Expr> ResolveExpr(ExprCoord coord)
         {
-            ExprCoord coord1 = new ExprCoord();
-            coord1.Reset();
-            coord1 = coord;
-            // Passes a copy of the coordinates so the parser can change it without affecting the
-            // caller's value.
-            return Tuple.Create<ArithOp, ExprParser.Expr>(coord1.Op, ExprParser_implementation______.GetSimpleExpr(text, coord1));
+            return Tuple.Create<ArithOp, ExprParser.Expr>(coord.Op, ExprParser_implementation______.GetSimpleExpr(text, coord));
         }
 
         protected internal SimpleOperand()

@@ -163,7 +163,6 @@ namespace LibraryBrowser
                 PABCSystem.PABCSystem.Write(new string('=', Program.WW));
                 wnew.CursorRow += 1;
             }
-            Action Main_writecl = wnew.ClearLine;
 
             while (true)
             {
@@ -176,7 +175,7 @@ namespace LibraryBrowser
                     // On a top-level lib, -1 is accepted and returns a null root.
                     if (a_id < -1 || a_id >= SubLibs.Count + Scripts.Count)
                     {
-                        Main_writecl();
+                        wnew.ClearLine();
                         PABCSystem.PABCSystem.Writeln(string.Format("id #{0} is out of posible range", a_id));
                     }
                     else
@@ -204,7 +203,7 @@ namespace LibraryBrowser
                         res = Scripts.Where(lib_query.MatchesScript).FirstOrDefault();
                     if (res == null)
                     {
-                        Main_writecl();
+                        wnew.ClearLine();
                         PABCSystem.PABCSystem.Writeln(string.Format("\"{0}\" is not defined", lib_query.Answer));
                     }
                     else
@@ -226,14 +225,12 @@ namespace LibraryBrowser
             path = dir;
             name = Path.GetFileName(dir);
             this.root = root;
-            string str;
-            foreach (var st in Directory.EnumerateDirectories(dir))
+            foreach (var sub_dir in Directory.EnumerateDirectories(dir))
             {
-                str = st;
-                if (File.Exists(str + @"\main.sac"))
-                    Scripts.Add(new ScriptFile(str));
+                if (File.Exists(sub_dir + @"\main.sac"))
+                    Scripts.Add(new ScriptFile(sub_dir));
                 else
-                    SubLibs.Add(new Lib(str, this));
+                    SubLibs.Add(new Lib(sub_dir, this));
             }
             // The lists are fixed after the scan, so extra capacity is trimmed.
             SubLibs.Capacity = SubLibs.Count;

@@ -31,7 +31,7 @@ namespace ScriptExecutor
         [DllImport ("User32.dll", CharSet =CharSet.Ansi)]
         public static extern short GetAsyncKeyState (int vKey);
 
-        public void InitializeForm() => pause_btm = (byte)0xC0;
+        public void InitializeForm() => pause_btm = 0xC0;
 
         /// <summary>
         /// The worker thread starts before the form is built. RunScript suspends itself until the

@@ -30,7 +30,7 @@ namespace StmParser
         /// </summary>
         public IEnumerable<OptExprBase> GetRefs()
         {
-            return from a in FileNames select (OptExprBase)new OptSLiteralExpr(a);
+            return from a in FileNames select new OptSLiteralExpr(a);
         }
         
         protected internal DrctFRef() => InitializeFileRef();

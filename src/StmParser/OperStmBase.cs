@@ -214,7 +214,6 @@ namespace StmParser
         
         protected internal void RunCallIf(ExecutingContext ec)
         {
-            OperCallIf my = this;
             // The return block is pushed before the branch is chosen, so both targets return to
             // the same place.
             ec.Push(bl.next);
@@ -222,7 +221,7 @@ namespace StmParser
             var tmp2 = RightExpr.Calc(ec.nvs, ec.svs);
             // Only the chosen target is resolved. A missing label on the other branch is not
             // reported here.
-            ec.curr = my.comp_obj(tmp1,tmp2) ? CallingBlock1.GetBlock(ec) : CallingBlock2.GetBlock(ec);
+            ec.curr = comp_obj(tmp1,tmp2) ? CallingBlock1.GetBlock(ec) : CallingBlock2.GetBlock(ec);
             ec.jcc = true;
         }
         
@@ -302,8 +301,7 @@ namespace StmParser
             if (par.Length < 2)
                 throw new InsufficientOperParamCount(scr, 2, par);
 
-            Expr eee = Expr.FromString(par[1]);
-            OutputExpr = OptExprWrapper.FromExpr(eee,sb.nvn,sb.svn);
+            OutputExpr = OptExprWrapper.FromExpr(Expr.FromString(par[1]),sb.nvn,sb.svn);
         }
         
         protected internal OperOutput() => InitializeOutput();
