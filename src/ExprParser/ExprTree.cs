@@ -26,68 +26,68 @@ namespace ExprParser
 		{
 			var result= default(Expr);
 			List<ExprCoord> cl = default(List<ExprCoord>);
-			var ifa= new CoordCounter(i1);
+			var counter= new CoordCounter(i1);
 			var tracker= new CoordTracker();
-			tracker.Counter= ifa;
+			tracker.Counter= counter;
 			cl= new List<ExprCoord>();
 			tracker.Coords= cl;
 			// An empty range (i1 > i2) is rejected before any character is read.
-			if (ifa.Index > i2)
-				throw new EmptyExprException(text, ifa.Index);
+			if (counter.Index > i2)
+				throw new EmptyExprException(text, counter.Index);
 			{
 				// The first character decides the sign of the first operand. A leading '+' or '-'
 				// is consumed and the operand starts after it. Any other character allowed to open
 				// an operand leaves the index in place.
-				var _ = text[ifa.Index - 1];
-				if (_.Equals('+'))
+				var first = text[counter.Index - 1];
+				if (first.Equals('+'))
 				{
 					tracker.curr.Op= ArithOp.none;
-					ifa.Index+= 1;
-					tracker.curr.Start= ifa.Index;
+					counter.Index+= 1;
+					tracker.curr.Start= counter.Index;
 				}
 				else 
-					if (_.Equals('-'))
+					if (first.Equals('-'))
 				{
 					tracker.curr.Op= ArithOp.minus;
-					ifa.Index+= 1;
-					tracker.curr.Start= ifa.Index;
+					counter.Index+= 1;
+					tracker.curr.Start= counter.Index;
 				}
 				else 
-					if (_.Equals('"'))
+					if (first.Equals('"'))
 				{
 					tracker.curr.Op= ArithOp.none;
-					tracker.curr.Start= ifa.Index;
+					tracker.curr.Start= counter.Index;
 					// A leading string literal is skipped whole, so that operator characters
 					// inside the quotes are never treated as operators.
-					ifa.Index= ParserImpl.FindNext(text, ifa.Index + 1, '"') + 1;
+					counter.Index= ParserImpl.FindNext(text, counter.Index + 1, '"') + 1;
 				}
 				else 
-					if (PABCImpl.IsDigit(text[ifa.Index - 1]) || PABCImpl.IsLetter(text[ifa.Index - 1]) || text[ifa.Index - 1]=='_' || text[ifa.Index - 1]=='(' || text[ifa.Index - 1]==')')
+					if (PABCImpl.IsDigit(text[counter.Index - 1]) || PABCImpl.IsLetter(text[counter.Index - 1]) || text[counter.Index - 1]=='_' || text[counter.Index - 1]=='(' || text[counter.Index - 1]==')')
 				{
 					tracker.curr.Op= ArithOp.none;
-					tracker.curr.Start= ifa.Index;
+					tracker.curr.Start= counter.Index;
 				}
 				else 
-					throw new InvalidCharException(text, ifa.Index);
+					throw new InvalidCharException(text, counter.Index);
 			}
 			var addcoord= new OpAccumulator(tracker.CommitCurrent);
 			while (true)
 			{
 				// The scan must land exactly on i2 + 1. Stepping past it means a skip (quote or
 				// parenthesis) ran beyond the end of the range.
-				if (ifa.Index == i2 + 1)
+				if (counter.Index == i2 + 1)
 					break;
-				if (ifa.Index > i2 + 1)
-					throw new ReadingOutOfRangeException(text, ifa.Index);
-				switch (text[ifa.Index - 1])
+				if (counter.Index > i2 + 1)
+					throw new ReadingOutOfRangeException(text, counter.Index);
+				switch (text[counter.Index - 1])
 				{
 					case '(' :
 						// Jumps to the next ')' so that operators inside the parentheses are not
 						// split at this level.
-						ifa.Index= ParserImpl.FindNext(text, ifa.Index + 1, ')') + 1;
+						counter.Index= ParserImpl.FindNext(text, counter.Index + 1, ')') + 1;
 						break;
 					case '"' :
-						ifa.Index= ParserImpl.FindNext(text, ifa.Index + 1, '"') + 1;
+						counter.Index= ParserImpl.FindNext(text, counter.Index + 1, '"') + 1;
 						break;
 					case '+' :
 						// Each operator commits the current coordinate through the tracker's
@@ -107,7 +107,7 @@ namespace ExprParser
 						addcoord(ArithOp.pow);
 						break;
 					default:
-						ifa.Index+= 1;
+						counter.Index+= 1;
 						break;
 				}
 			}
@@ -405,10 +405,10 @@ namespace ExprParser
 			if (literals == (Positive.Count + Negative.Count))
 			{
 				var _result= new OptNLiteralExpr();
-				foreach (var _var in Positive)
-					_result.res+= _var.res;
-				foreach (var _var in Negative)
-					_result.res-= _var.res;
+				foreach (var term in Positive)
+					_result.res+= term.res;
+				foreach (var term in Negative)
+					_result.res-= term.res;
 				result= _result;
 			}
 			else 
@@ -481,24 +481,24 @@ namespace ExprParser
 				var r= new OptNNPlusExpr();
 				foreach (OptNExprBase a in Positive)
 				{
-					var _ = a as OptNNPlusExpr;
-					if (_ != null)
+					var sum = a as OptNNPlusExpr;
+					if (sum != null)
 						{
-							r.Positive.AddRange(_.Positive);
-							r.Negative.AddRange(_.Negative);
+							r.Positive.AddRange(sum.Positive);
+							r.Negative.AddRange(sum.Negative);
 						}
 					else 
 						r.Positive.Add(a);
 				}
 				foreach (OptNExprBase a in Negative)
 				{
-					var _ = a as OptNNPlusExpr;
+					var sum = a as OptNNPlusExpr;
 					// A nested sum under a minus has its lists swapped when merged: a - (b - c)
 					// becomes +[a, c] and -[b].
-					if (_ != null)
+					if (sum != null)
 						{
-							r.Negative.AddRange(_.Positive);
-							r.Positive.AddRange(_.Negative);
+							r.Negative.AddRange(sum.Positive);
+							r.Positive.AddRange(sum.Negative);
 						}
 					else 
 						r.Negative.Add(a);
@@ -568,8 +568,8 @@ namespace ExprParser
 			if (literals == Positive.Count)
 			{
 				var s = new StringBuilder();
-				foreach (var _var in Positive)
-					PABCImpl.mn(ref s, _var.res);
+				foreach (var part in Positive)
+					PABCImpl.mn(ref s, part.res);
 				result= new OptSLiteralExpr(s.ToString());
 			}
 			else 
@@ -636,7 +636,6 @@ namespace ExprParser
 		public override IOptExpr Openup()
 		{
 			var result= default(IOptExpr);
-			bool ok = true;
 			{
 				int n = Positive.Count - 1;
 				for (int i = 0; i <= n; ++i)
@@ -647,14 +646,14 @@ namespace ExprParser
 				var r= new OptSSPlusExpr();
 				foreach (OptSExprBase a in Positive)
 				{
-					var _ = a as IOptPlusExpr;
-					if (_ != null)
+					var sum = a as IOptPlusExpr;
+					if (sum != null)
 					{
 						// A nested string sum has no negative parts, since GetNegative always
 						// returns an empty array, so only its positive parts need merging.
-						if (ok && _.GetPositive().All(x => x is OptSExprBase))
+						if (sum.GetPositive().All(x => x is OptSExprBase))
 						{
-							r.Positive.AddRange(_.GetPositive().Select(x => x as OptSExprBase));
+							r.Positive.AddRange(sum.GetPositive().Select(x => x as OptSExprBase));
 							continue;
 						}
 					}

@@ -80,50 +80,50 @@ namespace ExprParser
         /// </summary>
         protected internal void StartCalc(System.Collections.Generic.Dictionary<string, double> n_vars, System.Collections.Generic.Dictionary<string, string> s_vars)
         {
-            int tmp1 = n_vars_names.Count - 1;
-            var tmp2 = 0;
-            string i;
-            if (tmp2 <= tmp1)
+            int n_last = n_vars_names.Count - 1;
+            var n_index = 0;
+            string n_name;
+            if (n_index <= n_last)
             {
                 do
                 {
-                    i = n_vars_names[tmp2];
+                    n_name = n_vars_names[n_index];
                     // A name missing from the dictionary gets the value 0. The loop assumes n_vars
                     // has at least as many slots as n_vars_names.
-                    this.n_vars[tmp2] = n_vars.ContainsKey(i) ? n_vars[i] : 0;
-                    tmp2 = tmp2 + 1;
-                } while (!(tmp2 > tmp1)); 
+                    this.n_vars[n_index] = n_vars.ContainsKey(n_name) ? n_vars[n_name] : 0;
+                    n_index = n_index + 1;
+                } while (!(n_index > n_last)); 
             }
-            int tmp4 = s_vars_names.Count - 1;
-            var tmp5 = 0;
-            string i1;
-            if (tmp5 <= tmp4)
+            int s_last = s_vars_names.Count - 1;
+            var s_index = 0;
+            string s_name;
+            if (s_index <= s_last)
             {
                 do
                 {
-                    i1 = s_vars_names[tmp5];
+                    s_name = s_vars_names[s_index];
                     // A missing string variable becomes "", matching the value used for unknown
                     // names.
-                    this.s_vars[tmp5] = s_vars.ContainsKey(i1) ? s_vars[i1] : "";
-                    tmp5 = tmp5 + 1;
-                } while (!(tmp5 > tmp4));
+                    this.s_vars[s_index] = s_vars.ContainsKey(s_name) ? s_vars[s_name] : "";
+                    s_index = s_index + 1;
+                } while (!(s_index > s_last));
             }
-            int tmp7 = o_vars_names.Count - 1;
-            int tmp8 = 0;
-            if (tmp8 <= tmp7)
+            int o_last = o_vars_names.Count - 1;
+            int o_index = 0;
+            if (o_index <= o_last)
                 do
                 {
-                    string item = o_vars_names[tmp8];
+                    string item = o_vars_names[o_index];
                     // When a name is in both dictionaries, the numeric value wins. A name in
                     // neither gets null, which the object nodes treat as 0.
                     if (n_vars.ContainsKey(item))
-                        o_vars[tmp8] = n_vars[item];
+                        o_vars[o_index] = n_vars[item];
                     else if (s_vars.ContainsKey(item))
-                        o_vars[tmp8] = s_vars[item];
+                        o_vars[o_index] = s_vars[item];
                     else
-                        o_vars[tmp8] = null;
-                    tmp8 += 1;
-                } while (!(tmp8 > tmp7));
+                        o_vars[o_index] = null;
+                    o_index += 1;
+                } while (!(o_index > o_last));
             // The arrays are filled first because the bound nodes read them while MainCalcProc
             // runs. With no procedure set, Main.res keeps its previous value.
             if (!object.ReferenceEquals(MainCalcProc, null)) 

@@ -57,17 +57,17 @@ namespace ExprParser
             // array.
             if (par.Length != ps.Length)
                 throw new InvalidFuncParamCountException(this, name, ps.Length, par.Length);
-            var tmp1 = ps.Length - 1;
-            var tmp2 = 0;
-            if (tmp2 <= tmp1)
+            var last = ps.Length - 1;
+            var k = 0;
+            if (k <= last)
                 do
                 {
                     // A parameter whose result type is object passes this check, and its real type
                     // is only known at run time.
-                    if (par[tmp2].GetResType() != ps[tmp2] && par[tmp2].GetResType() != typeof(object))
-                        throw new InvalidFuncParamTypesException(this, name, tmp2, ps[tmp2], par[tmp2].GetResType());
-                    tmp2 += 1;
-                } while (!(tmp2 > tmp1));
+                    if (par[k].GetResType() != ps[k] && par[k].GetResType() != typeof(object))
+                        throw new InvalidFuncParamTypesException(this, name, k, ps[k], par[k].GetResType());
+                    k += 1;
+                } while (!(k > last));
         }
 
         /// <summary>
@@ -84,16 +84,16 @@ namespace ExprParser
         /// <param name="no">Список имён используемых переменных типа object</param>
         public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, System.Collections.Generic.List<string> nn, System.Collections.Generic.List<string> ns, System.Collections.Generic.List<string> no)
         {
-            var tmp1 = par.Length - 1;
-            var tmp2 = 0;
-            if (tmp2 <= tmp1)
+            var last = par.Length - 1;
+            var k = 0;
+            if (k <= last)
                 do
                 {
                     // Each parameter is replaced by the node it returns, because an unbound
                     // variable turns itself into a new bound or literal node.
-                    par[tmp2] = par[tmp2].FixVarExprs(sn, ss, so, nn, ns, no) as OptExprBase;
-                    tmp2 += 1;
-                } while (!(tmp2 > tmp1));
+                    par[k] = par[k].FixVarExprs(sn, ss, so, nn, ns, no) as OptExprBase;
+                    k += 1;
+                } while (!(k > last));
             return this;
         }
 
@@ -116,16 +116,16 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr Optimize()
         {
-            var tmp1 = par.Length - 1;
-            var tmp2 = 0;
-            if (tmp2 <= tmp1)
+            var last = par.Length - 1;
+            var k = 0;
+            if (k <= last)
                 do
                 {
                     // Optimizes, flattens nested powers and then optimizes again, so constants
                     // exposed by the flattening are folded too.
-                    par[tmp2] = (par[tmp2].Optimize()).Openup().Optimize() as OptExprBase;
-                    tmp2 += 1;
-                } while (!(tmp2 > tmp1));
+                    par[k] = (par[k].Optimize()).Openup().Optimize() as OptExprBase;
+                    k += 1;
+                } while (!(k > last));
             // Parameters are checked after they are optimized, so the types checked are those of
             // the final nodes.
             CheckParams();
@@ -213,16 +213,16 @@ namespace ExprParser
         /// <param name="no">Список имён используемых переменных типа object</param>
         public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, System.Collections.Generic.List<string> nn, System.Collections.Generic.List<string> ns, System.Collections.Generic.List<string> no)
         {
-            var tmp1 = par.Length - 1;
-            int tmp2 = 0;
-            if (tmp2 <= tmp1)
+            var last = par.Length - 1;
+            int k = 0;
+            if (k <= last)
                 do
                 {
                     // Each parameter is replaced by the node FixVarExprs returns, as in the
                     // numeric version.
-                    par[tmp2] = par[tmp2].FixVarExprs(sn, ss, so, nn, ns, no) as OptExprBase;
-                    tmp2 += 1;
-                } while (!(tmp2 > tmp1));
+                    par[k] = par[k].FixVarExprs(sn, ss, so, nn, ns, no) as OptExprBase;
+                    k += 1;
+                } while (!(k > last));
             return this;
         }
 
@@ -243,16 +243,16 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr Optimize()
         {
-            var tmp1 = par.Length - 1;
-            var tmp2 = 0;
-            if (tmp2 <= tmp1)
+            var last = par.Length - 1;
+            var k = 0;
+            if (k <= last)
                 do
                 {
                     // Optimizes, flattens and optimizes again, so nested powers are folded before
                     // the parameters are checked.
-                    par[tmp2] = (par[tmp2].Optimize()).Openup().Optimize() as OptExprBase;
-                    tmp2 += 1;
-                } while (!(tmp2 > tmp1));
+                    par[k] = (par[k].Optimize()).Openup().Optimize() as OptExprBase;
+                    k += 1;
+                } while (!(k > last));
             CheckParams();
             // If there are no parameters or every parameter is a literal, the call is evaluated
             // once here and replaced by a string constant.

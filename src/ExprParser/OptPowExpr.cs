@@ -53,12 +53,12 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr Optimize()
         {
-			IOptExpr Optimize;
-            int tmp1;
+			IOptExpr result;
+            int literals;
             for (int i = 0; i <= Positive.Count - 1; i++)
 				Positive[i] = (Positive[i].Optimize()).Openup().Optimize() as OptNExprBase;
-			tmp1 = System.Linq.Enumerable.Count<OptNExprBase>(Positive, a => a is IOptLiteralExpr);
-			if (tmp1 == Positive.Count)
+			literals = System.Linq.Enumerable.Count<OptNExprBase>(Positive, a => a is IOptLiteralExpr);
+			if (literals == Positive.Count)
 			{
 				OptNLiteralExpr z = new OptNLiteralExpr();
 				// Folds from the left: [2,3,2] gives (2^3)^2 = 64, which equals 2^(3*2) computed
@@ -66,10 +66,10 @@ namespace ExprParser
 				z.res = Positive[0].res;
 				foreach (var i in System.Linq.Enumerable.Skip<OptNExprBase>(Positive, 1))
 					z.res = PABCSystem.PABCSystem.Power(z.res, i.res);
-				Optimize = z;
+				result = z;
 			}
-			else if (tmp1 < 2)
-				Optimize = this;
+			else if (literals < 2)
+				result = this;
 			else if ((Positive[0] as IOptLiteralExpr) != null)
 			{
 				// The base literal is raised to each constant exponent in turn, since
@@ -84,7 +84,7 @@ namespace ExprParser
 					else
 						res.Positive.Add(i);
 				}
-				Optimize = res;
+				result = res;
 			}
 			else
 			{
@@ -103,9 +103,9 @@ namespace ExprParser
 				// A factor of 1 is left out, since a^(e*1) = a^e.
 				if (c != 1)
 					res.Positive.Add(new OptNLiteralExpr(c));
-				Optimize = res;
+				result = res;
 			}
-			return Optimize;
+			return result;
         }
 
         /// <summary>
@@ -130,14 +130,14 @@ namespace ExprParser
         /// <param name="no">Список имён используемых переменных типа object</param>
         public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, System.Collections.Generic.List<string> nn, System.Collections.Generic.List<string> ns, System.Collections.Generic.List<string> no)
 		{
-			int tmp1 = Positive.Count - 1;
-			int tmp2 = 0;
-			if (tmp2 <= tmp1)
+			int last = Positive.Count - 1;
+			int k = 0;
+			if (k <= last)
 				do
 				{
-					Positive[tmp2] = Positive[tmp2].FixVarExprs(sn, ss, so, nn, ns, no) as OptNExprBase;
-					tmp2 += 1;
-				} while (!(tmp2 > tmp1));
+					Positive[k] = Positive[k].FixVarExprs(sn, ss, so, nn, ns, no) as OptNExprBase;
+					k += 1;
+				} while (!(k > last));
 			return this;
 		}
 
@@ -147,14 +147,14 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr Openup()
 		{
-			int tmp1 = Positive.Count - 1;
-			int tmp2 = 0;
-			if (tmp2 <= tmp1)
+			int last = Positive.Count - 1;
+			int k = 0;
+			if (k <= last)
 				do
 				{
-					Positive[tmp2] = Positive[tmp2].Openup() as OptNExprBase;
-					tmp2 += 1;
-				} while (!(tmp2 > tmp1));
+					Positive[k] = Positive[k].Openup() as OptNExprBase;
+					k += 1;
+				} while (!(k > last));
 			IOptPowExpr z1 = default(IOptPowExpr), y = default(IOptPowExpr);
 			// Flattens only when the base is itself a power: (a^[b])^[c] becomes a^[b,c]. A power
 			// in any exponent position is left nested.
@@ -182,14 +182,14 @@ namespace ExprParser
 			// Exponents are multiplied first and the base is raised once: for [2,3,2], res is 2^6
 			// = 64. A list of one operand gives base^1.
 			res = 1;
-			int tmp1 = Positive.Count - 1;
-			int tmp2 = 1;
-			if (tmp2 <= tmp1)
+			int last = Positive.Count - 1;
+			int k = 1;
+			if (k <= last)
 				do
 				{
-					res *= Positive[tmp2].res;
-					tmp2 += 1;
-				} while (!(tmp2 > tmp1));
+					res *= Positive[k].res;
+					k += 1;
+				} while (!(k > last));
 			// Throws if Positive is empty, because the base is read at index 0.
 			res = PABCSystem.PABCSystem.Power(Positive[0].res, res);
 		}
@@ -248,14 +248,14 @@ namespace ExprParser
         /// <param name="no">Список имён используемых переменных типа object</param>
         public override IOptExpr FixVarExprs(double[] sn, string[] ss, object[] so, System.Collections.Generic.List<string> nn, System.Collections.Generic.List<string> ns, System.Collections.Generic.List<string> no)
 		{
-			int tmp1 = Positive.Count - 1;
-			int tmp2 = 0;
-			if (tmp2 <= tmp1)
+			int last = Positive.Count - 1;
+			int k = 0;
+			if (k <= last)
 				do
 				{
-					Positive[tmp2] = Positive[tmp2].FixVarExprs(sn, ss, so, nn, ns, no) as OptExprBase;
-					tmp2 += 1;
-				} while (!(tmp2 > tmp1));
+					Positive[k] = Positive[k].FixVarExprs(sn, ss, so, nn, ns, no) as OptExprBase;
+					k += 1;
+				} while (!(k > last));
 			return this;
 		}
 
@@ -265,14 +265,14 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr Openup()
 		{
-			int tmp1 = Positive.Count - 1;
-			int tmp2 = 0;
-			if (tmp2 <= tmp1)
+			int last = Positive.Count - 1;
+			int k = 0;
+			if (k <= last)
 				do
 				{
-					Positive[tmp2] = Positive[tmp2].Openup() as OptExprBase;
-					tmp2 += 1;
-				} while (!(tmp2 > tmp1));
+					Positive[k] = Positive[k].Openup() as OptExprBase;
+					k += 1;
+				} while (!(k > last));
 			IOptPowExpr z1 = default(IOptPowExpr), y = default(IOptPowExpr);
 			if (PABCSystem.PABCSystem.__TypeCheckAndAssignForIsMatch<IOptPowExpr>(Positive[0], ref z1))
 			{
@@ -324,15 +324,15 @@ namespace ExprParser
         /// </summary>
         public override IOptExpr Optimize()
 		{
-			IOptExpr Optimize;
-			int tmp1 = Positive.Count - 1;
-			int tmp2 = 0;
-			if (tmp2 <= tmp1)
+			IOptExpr result;
+			int last = Positive.Count - 1;
+			int k = 0;
+			if (k <= last)
 				do
 				{
-					Positive[tmp2] = (Positive[tmp2].Optimize()).Openup().Optimize() as OptExprBase;
-					tmp2 += 1;
-				} while (!(tmp2 > tmp1));
+					Positive[k] = (Positive[k].Optimize()).Openup().Optimize() as OptExprBase;
+					k += 1;
+				} while (!(k > last));
 			// Any string operand is rejected at optimization time rather than on every run.
 			if (Positive.Any(a => a is OptSExprBase))
 				throw new CannotPowStringException(this);
@@ -342,10 +342,10 @@ namespace ExprParser
 				// When all operands are numeric, this node is replaced by the numeric power and
 				// optimized as one.
 				res.Positive = Positive.ConvertAll<OptNExprBase>(a => a as OptNExprBase);
-				Optimize = res.Optimize();
+				result = res.Optimize();
 			}
 			else if (System.Linq.Enumerable.Count<OptExprBase>(Positive, a => a is IOptLiteralExpr) < 2)
-				Optimize = this;
+				result = this;
 			else
 			{
 				OptNLiteralExpr n = default(OptNLiteralExpr), n1 = default(OptNLiteralExpr);
@@ -371,7 +371,7 @@ namespace ExprParser
 							res.Positive.Add(i);
 					}
 					res.Positive[0] = z;
-					Optimize = res;
+					result = res;
 				}
 				else
 				{
@@ -391,10 +391,10 @@ namespace ExprParser
 					}
 					if (c != 1)
 						res.Positive.Add(new OptNLiteralExpr(c));
-					Optimize = res;
+					result = res;
 				}
 			}
-			return Optimize;
+			return result;
         }
 
         /// <summary>
@@ -402,27 +402,27 @@ namespace ExprParser
         /// </summary>
 		internal void Calc()
 		{
-			double tmp = 1;
-			int tmp1 = Positive.Count - 1;
-			int tmp2 = 1;
-			if (tmp2 <= tmp1)
+			double exponent = 1;
+			int last = Positive.Count - 1;
+			int k = 1;
+			if (k <= last)
 				do
 				{
-					var v = Positive[tmp2].GetRes();
+					var v = Positive[k].GetRes();
 					if (null == v)
-						tmp = 0;
+						exponent = 0;
 					else if (v is string)
 						throw new CannotPowStringException(this);
 					else
-						tmp *= (double)v;
-					tmp2 += 1;
-				} while (!(tmp2 > tmp1));
+						exponent *= (double)v;
+					k += 1;
+				} while (!(k > last));
 			var v1 = Positive[0].GetRes();
 			if (null == v1)
 				v1 = 0.0;
 			else if (v1 is string)
 				throw new CannotPowStringException(this);
-			res = PABCSystem.PABCSystem.Power((double)v1, tmp);
+			res = PABCSystem.PABCSystem.Power((double)v1, exponent);
 		}
 
         /// <summary>

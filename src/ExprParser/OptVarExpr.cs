@@ -2,7 +2,7 @@ namespace ExprParser
 {
     /// <summary>
     /// Внутреннее Li-представление выражения
-    /// Указанное выражение получает переменную из массива souce[id]
+    /// Указанное выражение получает переменную из массива source[id]
     /// Данный вариант применяется при вычислении оптимизированного O-выражения
     /// </summary>
     public class OptNVarExpr : OptNExprBase, IOptVarExpr
@@ -10,10 +10,10 @@ namespace ExprParser
         /// <summary>
         /// Массив со значениями используемых переменных
         /// </summary>
-		public double[] souce;
+		public double[] source;
 
         /// <summary>
-        /// Идентификатор переменной (индекс в массиве souce)
+        /// Идентификатор переменной (индекс в массиве source)
         /// </summary>
 		public int id;
 
@@ -31,10 +31,10 @@ namespace ExprParser
         /// </summary>
         public void Calc()
         {
-            // Reads the slot on every evaluation, so a new value written into souce between runs
-            // is seen without rebuilding the tree. Throws if souce is null or id is outside the
+            // Reads the slot on every evaluation, so a new value written into source between runs
+            // is seen without rebuilding the tree. Throws if source is null or id is outside the
             // array.
-            res = souce[id];
+            res = source[id];
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace ExprParser
         /// </summary>
         public override string ToString()
         {
-			// The text shows the slot index, not the variable name, so num_var[2] means souce[2]
+			// The text shows the slot index, not the variable name, so num_var[2] means source[2]
 			// of the numeric array.
 			return string.Format("num_var[{0}]", id);
 		}
@@ -60,7 +60,7 @@ namespace ExprParser
 
     /// <summary>
     /// Внутреннее Li-представление выражения
-    /// Указанное выражение получает переменную из массива souce[id]
+    /// Указанное выражение получает переменную из массива source[id]
     /// Данный вариант применяется при вычислении оптимизированного O-выражения
     /// </summary>
     public class OptSVarExpr : OptSExprBase, IOptVarExpr
@@ -68,10 +68,10 @@ namespace ExprParser
         /// <summary>
         /// Массив со значениями используемых переменных
         /// </summary>
-		public string[] souce;
+		public string[] source;
 
         /// <summary>
-        /// Идентификатор переменной (индекс в массиве souce)
+        /// Идентификатор переменной (индекс в массиве source)
         /// </summary>
 		public int id;
 
@@ -91,7 +91,7 @@ namespace ExprParser
         {
             // Reads the string slot on each run; the value is whatever the wrapper last wrote
             // there, which is "" for a variable missing from the supplied values.
-            res = souce[id];
+            res = source[id];
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace ExprParser
 
     /// <summary>
     /// Внутреннее Li-представление выражения
-    /// Указанное выражение получает переменную из массива souce[id]
+    /// Указанное выражение получает переменную из массива source[id]
     /// Данный вариант применяется при вычислении оптимизированного O-выражения
     /// </summary>
     public class OptOVarExpr : OptOExprBase, IOptVarExpr
@@ -122,10 +122,10 @@ namespace ExprParser
         /// <summary>
         /// Массив со значениями используемых переменных
         /// </summary>
-		public object[] souce;
+		public object[] source;
 
         /// <summary>
-        /// Идентификатор переменной (индекс в массиве souce)
+        /// Идентификатор переменной (индекс в массиве source)
         /// </summary>
 		public int id;
 
@@ -145,7 +145,7 @@ namespace ExprParser
         {
             // The slot can hold a double, a string or null, depending on which dictionary supplied
             // the name when the wrapper filled the array.
-            res = souce[id];
+            res = source[id];
         }
 
         /// <summary>
@@ -211,7 +211,7 @@ namespace ExprParser
             var res = new OptNVarExpr();
 			// Stores a reference to sn rather than a copy, so the wrapper can write new values
 			// into the same array before each run.
-			res.souce = sn;
+			res.source = sn;
 			res.id = id;
 			return res;
 		}
@@ -283,7 +283,7 @@ namespace ExprParser
             if (id == -1)
                 return new OptSLiteralExpr("");
             var res = new OptSVarExpr();
-			res.souce = ss;
+			res.source = ss;
 			res.id = id;
 			return res;
 		}
@@ -352,7 +352,7 @@ namespace ExprParser
             if (id == -1)
                 return new OptNullLiteralExpr();
 			OptOVarExpr res = new OptOVarExpr();
-			res.souce = so;
+			res.source = so;
 			res.id = id;
 			return res;
 		}

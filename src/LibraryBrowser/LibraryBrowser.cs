@@ -115,7 +115,7 @@ namespace LibraryBrowser
         internal object AskUser()
         {
             object res = null;
-            var wnew = new StatusLineWriter();
+            var status_line = new StatusLineWriter();
             Console.Clear();
             PABCSystem.PABCSystem.Writeln(string.Format("Lib \"{0}\"", name));
             if (root != null)
@@ -124,7 +124,7 @@ namespace LibraryBrowser
             }
             PABCSystem.PABCSystem.Write(new string('=', Program.WW));
 
-            wnew.CursorRow = root != null ? 3 : 2;
+            status_line.CursorRow = root != null ? 3 : 2;
             bool need_line = true;
 
             if (SubLibs.Count > 0)
@@ -132,7 +132,7 @@ namespace LibraryBrowser
                 PABCSystem.PABCSystem.Writeln("SubLibs:");
                 foreach (var itm in SubLibs.Select((v, i) => new { v = v, i = i }))
                     PABCSystem.PABCSystem.Writeln(string.Format("{0} : {1}", itm.i, itm.v.name));
-                wnew.CursorRow += 1 + SubLibs.Count;
+                status_line.CursorRow += 1 + SubLibs.Count;
                 need_line = false;
             }
             if (Scripts.Count > 0)
@@ -145,7 +145,7 @@ namespace LibraryBrowser
                 foreach (var itm in Scripts.Select((v, i) => new { v = v, i = i }))
                     PABCSystem.PABCSystem.Writeln(string.Format("{0} : {1}", itm.i + SubLibs.Count, itm.v.name));
                 // One extra row is added when a '-' separator was drawn before this section.
-                wnew.CursorRow += Scripts.Count + (!need_line ? 2 : 1);
+                status_line.CursorRow += Scripts.Count + (!need_line ? 2 : 1);
                 need_line = false;
             }
             if (root != null)
@@ -155,13 +155,13 @@ namespace LibraryBrowser
                     PABCSystem.PABCSystem.Write(new string('-', Program.WW));
                 }
                 PABCSystem.PABCSystem.Writeln("-1/back : Go to root");
-                wnew.CursorRow += (!need_line ? 2 : 1);
+                status_line.CursorRow += (!need_line ? 2 : 1);
                 need_line = false;
             }
             if (!need_line)
             {
                 PABCSystem.PABCSystem.Write(new string('=', Program.WW));
-                wnew.CursorRow += 1;
+                status_line.CursorRow += 1;
             }
 
             while (true)
@@ -175,7 +175,7 @@ namespace LibraryBrowser
                     // On a top-level lib, -1 is accepted and returns a null root.
                     if (a_id < -1 || a_id >= SubLibs.Count + Scripts.Count)
                     {
-                        wnew.ClearLine();
+                        status_line.ClearLine();
                         PABCSystem.PABCSystem.Writeln(string.Format("id #{0} is out of posible range", a_id));
                     }
                     else
@@ -203,7 +203,7 @@ namespace LibraryBrowser
                         res = Scripts.Where(lib_query.MatchesScript).FirstOrDefault();
                     if (res == null)
                     {
-                        wnew.ClearLine();
+                        status_line.ClearLine();
                         PABCSystem.PABCSystem.Writeln(string.Format("\"{0}\" is not defined", lib_query.Answer));
                     }
                     else

@@ -16,13 +16,13 @@ namespace ScriptExecutor
         /// <summary>
         /// A virtual-key code is polled by the pause monitor; 0xC0 is the default.
         /// </summary>
-        internal byte pause_btm;
+        internal byte pause_key;
         
         protected internal Script CurrentScript { get => RunningScript; set => RunningScript = value; }
         protected internal Thread ScriptThread { get => ScriptWorker; set => ScriptWorker = value; }
         protected internal Thread FormThread { get => form_thr; set => form_thr = value; }
         protected internal Thread PauseThread { get => pause_thr; set => pause_thr = value; }
-        protected internal byte PauseKey { get => pause_btm; set => pause_btm = value; }
+        protected internal byte PauseKey { get => pause_key; set => pause_key = value; }
         
         /// <summary>
         /// The key's state as the keyboard has it now, for any thread; bit 0x8000 is the key-down
@@ -31,7 +31,7 @@ namespace ScriptExecutor
         [DllImport ("User32.dll", CharSet =CharSet.Ansi)]
         public static extern short GetAsyncKeyState (int vKey);
 
-        public void InitializeForm() => pause_btm = 0xC0;
+        public void InitializeForm() => pause_key = 0xC0;
 
         /// <summary>
         /// The worker thread starts before the form is built. RunScript suspends itself until the

@@ -31,7 +31,7 @@ namespace ScriptExecutor
             try
             {
                 Launch.OwnerForm.CurrentScript.otp += new OutputCallback(LogMessage);
-                Launch.OwnerForm.CurrentScript.stoped += new HaltCallback(PABCSystem.PABCSystem.Halt);
+                Launch.OwnerForm.CurrentScript.stopped += new HaltCallback(PABCSystem.PABCSystem.Halt);
                 Launch.OwnerForm.ScriptThread.Suspend();
                 Launch.OwnerForm.CurrentScript.Execute(Launch.entry_point);
             }

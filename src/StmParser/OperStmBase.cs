@@ -217,11 +217,11 @@ namespace StmParser
             // The return block is pushed before the branch is chosen, so both targets return to
             // the same place.
             ec.Push(bl.next);
-            var tmp1 = LeftExpr.Calc(ec.nvs, ec.svs);
-            var tmp2 = RightExpr.Calc(ec.nvs, ec.svs);
+            var left = LeftExpr.Calc(ec.nvs, ec.svs);
+            var right = RightExpr.Calc(ec.nvs, ec.svs);
             // Only the chosen target is resolved. A missing label on the other branch is not
             // reported here.
-            ec.curr = comp_obj(tmp1,tmp2) ? CallingBlock1.GetBlock(ec) : CallingBlock2.GetBlock(ec);
+            ec.curr = comp_obj(left,right) ? CallingBlock1.GetBlock(ec) : CallingBlock2.GetBlock(ec);
             ec.jcc = true;
         }
         

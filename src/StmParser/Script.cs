@@ -23,7 +23,7 @@ namespace StmParser
         /// </summary>
         public OutputCallback otp;
         public SuspendCallback susp_called;
-        public HaltCallback stoped;
+        public HaltCallback stopped;
 
         public Script(string fname)
         {
@@ -41,7 +41,7 @@ namespace StmParser
 
         /// <summary>
         /// Runs from "file" or "file#label" until the chain of blocks and the call stack are both
-        /// done, then raises stoped.
+        /// done, then raises stopped.
         /// </summary>
         public void Execute(string entry_point)
         {
@@ -64,8 +64,8 @@ namespace StmParser
                 if (!ec.jcc)
                     ec.curr = sb.next;
             }
-            if (stoped != null)
-                stoped();
+            if (stopped != null)
+                stopped();
         }
     }
 }

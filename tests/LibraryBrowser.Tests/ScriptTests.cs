@@ -10,7 +10,7 @@ namespace LibraryBrowser.Tests
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "sac" + Guid.NewGuid().ToString("N"));
         readonly List<string> lines = new List<string>();
-        int stoped;
+        int stopped;
 
         public ScriptTests()
         {
@@ -36,7 +36,7 @@ namespace LibraryBrowser.Tests
         {
             var scr = new Script(entry.Split('#')[0]);
             scr.otp += lines.Add;
-            scr.stoped += () => stoped++;
+            scr.stopped += () => stopped++;
             scr.Execute(entry);
             return lines;
         }
@@ -74,7 +74,7 @@ namespace LibraryBrowser.Tests
                 "output \"sub\"");
             Run(dir + @"\main.sac");
             Assert.Equal(new[] { "3", "lib 6", "yes", "after callif", "sub", "a6", "[]" }, lines);
-            Assert.Equal(1, stoped);
+            Assert.Equal(1, stopped);
         }
 
         [Theory]
