@@ -62,7 +62,7 @@ namespace ExprParser
 					counter.Index= ParserImpl.FindNext(text, counter.Index + 1, '"') + 1;
 				}
 				else 
-					if (PABCImpl.IsDigit(text[counter.Index - 1]) || PABCImpl.IsLetter(text[counter.Index - 1]) || text[counter.Index - 1]=='_' || text[counter.Index - 1]=='(' || text[counter.Index - 1]==')')
+					if (PABCImpl.IsDigit(first) || PABCImpl.IsLetter(first) || first=='_' || first=='(' || first==')')
 				{
 					tracker.curr.Op= ArithOp.none;
 					tracker.curr.Start= counter.Index;

@@ -80,8 +80,8 @@ namespace StmParser_implementation______
                         
                         sb1.stms.Add(myst);
                         // Referenced files load now, relative to this file's folder.
-                        if (myst is IFileRefStm)
-                            foreach (var r in ((IFileRefStm)myst).GetRefs())
+                        if (myst is IFileRefStm refs)
+                            foreach (var r in refs.GetRefs())
                                 LoadFile(sb1, Script.CombinePaths(fi.DirectoryName, StmBase.ObjToStr(r.GetRes())));
                         if (myst is ICallOper)
                         {
